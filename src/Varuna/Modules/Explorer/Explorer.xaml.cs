@@ -96,7 +96,7 @@ namespace Varuna.Modules.Explorer
         private void Rename_Click(object sender, RoutedEventArgs e)
         {
             AskText askText = new AskText("Titre pour l'onglet", "Ecrivez le nouveau nom pour l'onglet", CommonName);
-            CommonName = askText.Result;
+            if (askText.DialogResult == true) CommonName = askText.Result;
         }
 
 		private void Previous_Click(object sender, RoutedEventArgs e)
@@ -207,8 +207,8 @@ namespace Varuna.Modules.Explorer
             foreach (FileInfo dir in ListViewFiles.SelectedItems)
             {
                 // Only a single selected folder gets its tab focused; with several folders
-                // selected the tabs open in the background. Selected files are passed on as paths
-                // too.
+                // selected the tabs open in the background. Selected files are skipped.
+                if (!dir.Attributes.HasFlag(FileAttributes.Directory)) continue;
                 if (dir.CheckAccessGranted()) Window.ChangePath(true, ListViewFiles.SelectedItems.Count == 1, dir.FullName);
                 else problems.Add(dir.Name);
             }
@@ -230,8 +230,18 @@ namespace Varuna.Modules.Explorer
                     foreach (string file in System.Windows.Clipboard.GetFileDropList())
                         if (!File.Exists(Path.Combine(CurrentPath, new FileInfo(file).Name)) || MessageBox.Show($"La destination existe déjà ({new FileInfo(file).Name})\nVoulez-vous écraser cette destination ?", "Destination déjà existante", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                         {
-                            File.Copy(file, Path.Combine(CurrentPath, new FileInfo(file).Name), true);
-                            Files.Add(new FileInfo(Path.Combine(CurrentPath, new FileInfo(file).Name)));
+                            // Only a new file gets a row; an overwritten one is listed already.
+                            var isNew = !File.Exists(Path.Combine(CurrentPath, new FileInfo(file).Name));
+                            try
+                            {
+                                File.Copy(file, Path.Combine(CurrentPath, new FileInfo(file).Name), true);
+                                if (isNew) Files.Add(new FileInfo(Path.Combine(CurrentPath, new FileInfo(file).Name)));
+                            }
+                            // A folder, or a file pasted onto itself, cannot be copied.
+                            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+                            {
+                                MessageBox.Show($"Je ne peux pas copier \"{new FileInfo(file).Name}\" ici. :(", "Problème de copie", MessageBoxButton.OK, MessageBoxImage.Warning);
+                            }
                         }
                 }
             }

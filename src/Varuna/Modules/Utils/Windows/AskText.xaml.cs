@@ -21,21 +21,21 @@ namespace Varuna.Modules.Utils.Windows
             // or Length throws.
             TextboxResult.SelectionLength = Result.Length;
             TextboxResult.Focus();
-            // The constructor blocks until the dialog closes, so callers read Result as soon as
-            // construction returns.
+            // The constructor blocks until the dialog closes, so callers read DialogResult and Result
+            // as soon as construction returns.
             ShowDialog();
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            Close();
+            DialogResult = true;
         }
 
         private void Window_KeyUp(object sender, KeyEventArgs e)
         {
-            // Escape closes the dialog without restoring the text, so any edits made to Result are
-            // kept as if confirmed.
-            if (e.Key == Key.Return || e.Key == Key.Escape) Close();
+            // Enter confirms; Escape closes with no DialogResult, so the caller keeps its old text.
+            if (e.Key == Key.Return) DialogResult = true;
+            else if (e.Key == Key.Escape) Close();
         }
     }
 }
