@@ -43,7 +43,10 @@ namespace Varuna.Modules.Explorer.Converters
                     if ((((FileInfo)value).Attributes & FileAttributes.Directory) != 0)
                         return ((FileInfo)value).CheckAccessGranted() ? Cursors.Hand : Cursors.Arrow;
                     else
-                        return !string.IsNullOrEmpty(ProcessHelper.FindExecutable(((FileInfo)value).FullName)) && !ProcessHelper.FindExecutable(((FileInfo)value).FullName).StartsWith("Error:") ? Cursors.Hand : Cursors.Arrow;
+                    {
+                        var executable = ProcessHelper.FindExecutable(((FileInfo)value).FullName);
+                        return !string.IsNullOrEmpty(executable) && !executable.StartsWith("Error:") ? Cursors.Hand : Cursors.Arrow;
+                    }
                 default:
                     return null;
             }
