@@ -75,15 +75,14 @@ namespace Varuna
 		{
 			if (e.Data.GetData(typeof(Explorer)) is Explorer explorer)
 			{
-				if (e.Source is Explorer)
+				if (e.Source is Explorer target)
 				{
-					var scr = e.Source as Explorer;
 					// When a tab is dropped on another tab, it is moved so it sits just after the
 					// target; the index is read after the removal so that it is still correct.
-					if (!scr.Equals(explorer))
+					if (!target.Equals(explorer))
 					{
 						this.ExplorerManager.Items.Remove(explorer);
-						this.ExplorerManager.Items.Insert(this.ExplorerManager.Items.IndexOf(scr) + 1, explorer);
+						this.ExplorerManager.Items.Insert(this.ExplorerManager.Items.IndexOf(target) + 1, explorer);
 						this.ExplorerManager.SelectedItem = explorer;
 					}
 				}
