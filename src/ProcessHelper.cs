@@ -105,8 +105,7 @@ public static class ProcessHelper
 		if (returnCode < 32)
 		{
 			// an error occurred
-			var error = $"Error: ({returnCode})";
-			return error;
+			return $"Error: ({returnCode})";
 		}
 		else return sbOut.ToString();
 	}
