@@ -228,10 +228,11 @@ namespace Varuna.Modules.Explorer
                 if (System.Windows.Clipboard.GetFileDropList().Count > 0)
                 {
                     foreach (string file in System.Windows.Clipboard.GetFileDropList())
-                        if (!File.Exists(Path.Combine(CurrentPath, new FileInfo(file).Name)) || MessageBox.Show($"La destination existe déjà ({new FileInfo(file).Name})\nVoulez-vous écraser cette destination ?", "Destination déjà existante", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                    {
+                        // Only a new file gets a row; an overwritten one is listed already.
+                        var isNew = !File.Exists(Path.Combine(CurrentPath, new FileInfo(file).Name));
+                        if (isNew || MessageBox.Show($"La destination existe déjà ({new FileInfo(file).Name})\nVoulez-vous écraser cette destination ?", "Destination déjà existante", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                         {
-                            // Only a new file gets a row; an overwritten one is listed already.
-                            var isNew = !File.Exists(Path.Combine(CurrentPath, new FileInfo(file).Name));
                             try
                             {
                                 File.Copy(file, Path.Combine(CurrentPath, new FileInfo(file).Name), true);
@@ -243,6 +244,7 @@ namespace Varuna.Modules.Explorer
                                 MessageBox.Show($"Je ne peux pas copier \"{new FileInfo(file).Name}\" ici. :(", "Problème de copie", MessageBoxButton.OK, MessageBoxImage.Warning);
                             }
                         }
+                    }
                 }
             }
 		}
